@@ -89,6 +89,7 @@ namespace UnityEngine
             Buttons.Clear();
             Log.Clear();
             Input.Clear();
+            Random.InitState(0);
             Frame = 0;
             levelLoadFrame = 0;
             requestedScene = null;

@@ -76,6 +76,7 @@ namespace UnityEngine
             var go = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var copy = go.CloneTree(parent, map);
+            copy.name = go.name + "(Clone)";
             foreach (var pair in map.ToList())
             {
                 if (pair.Key is Component from && !(from is Transform))
