@@ -189,7 +189,7 @@ public class GameController : MonoBehaviour
     {
         if (Input.GetButtonDown("Restart"))
         {
-            SceneManager.LoadScene("Game");
+            SceneManager.LoadScene("game2020");
         }
 
         CheckMsgUI();

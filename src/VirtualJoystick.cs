@@ -74,14 +74,17 @@ public class VirtualJoystick : MonoBehaviour
 			}
 		}
 
-		rightButtonPressedLastFrame = false;
+		bool rightButtonPressed = false;
 		foreach (var touch in touches)
 		{
 			if (touch.position.x > Screen.width / 2)
 			{
-				rightButtonPressedLastFrame = true;
+				rightButtonPressed = true;
 			}
 		}
+		// Down only on the frame a right-half touch begins.
+		_rightButtonDown = rightButtonPressed && !rightButtonPressedLastFrame;
+		rightButtonPressedLastFrame = rightButtonPressed;
 
 		// With no stick finger, stickPosition stays zero, and d is ignored below.
 		var d = stickPosition - stickBg.transform.position;
