@@ -344,7 +344,9 @@ public static class GameScene
         show.AddState("Ball", 1f, "OnAnimationEnding");
         show.AddState("Car", 1f, "OnAnimationEnding");
 
-        game.ending = Add<EndingControl>("Ending", null, 200, 0);
+        // The ending sits in the middle of the main camera's view, where its effects spawn.
+        game.ending = Add<EndingControl>("Ending", Camera.main.transform);
+        game.ending.transform.localPosition = new Vector3(0, 0, 10);
         game.ending.gameObject.AddComponent<Animator>().AddState("end");
         game.ending.effectPrefab = Engine.Prefab(null, () =>
         {

@@ -117,25 +117,21 @@ namespace DG.Tweening
             return Tween.To(target, duration, t => target.localEulerAngles = Lerp(from, endValue, t));
         }
 
-        public static Tweener DOFade(this Image target, float endValue, float duration)
-        {
-            float from = target.color.a;
-            return Tween.To(target, duration, t =>
-            {
-                var c = target.color;
-                c.a = Lerp(from, endValue, t);
-                target.color = c;
-            });
-        }
+        public static Tweener DOFade(this Image target, float endValue, float duration) =>
+            Fade(target, () => target.color, c => target.color = c, endValue, duration);
 
-        public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
+        public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration) =>
+            Fade(target, () => target.color, c => target.color = c, endValue, duration);
+
+        /// <summary>Tweens only the alpha of a colour.</summary>
+        static Tweener Fade(Object target, Func<Color> get, Action<Color> set, float endValue, float duration)
         {
-            float from = target.color.a;
+            float from = get().a;
             return Tween.To(target, duration, t =>
             {
-                var c = target.color;
+                var c = get();
                 c.a = Lerp(from, endValue, t);
-                target.color = c;
+                set(c);
             });
         }
 

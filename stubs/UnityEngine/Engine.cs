@@ -80,6 +80,12 @@ namespace UnityEngine
         /// <summary>Clears the whole engine: scenes, objects, resources, settings, input and time.</summary>
         public static void Reset()
         {
+            // The old scene's objects count as destroyed (Unity's null), as after a scene load.
+            foreach (var go in objects)
+            {
+                go.destroyed = true;
+                go.components.ForEach(c => c.destroyed = true);
+            }
             objects.Clear();
             pendingDestroys.Clear();
             invokes.Clear();

@@ -30,13 +30,12 @@ namespace UnityEngine
 
         public override string ToString() => name;
 
+        /// <summary>As in Unity: null equals a destroyed object; two references compare by identity, destroyed or not.</summary>
         public static bool operator ==(Object a, Object b)
         {
-            bool aNull = ReferenceEquals(a, null) || a.destroyed;
-            bool bNull = ReferenceEquals(b, null) || b.destroyed;
-            if (aNull || bNull)
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
             {
-                return aNull && bNull;
+                return (ReferenceEquals(a, null) || a.destroyed) && (ReferenceEquals(b, null) || b.destroyed);
             }
             return ReferenceEquals(a, b);
         }
