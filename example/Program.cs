@@ -15,6 +15,8 @@ public static class Program
     {
         Project.Setup();
         Engine.LoadScene("Start");
+        // The player shows a frame before any input can come.
+        Engine.Step();
         string line;
         while ((line = Console.ReadLine()) != null)
         {
