@@ -34,7 +34,10 @@ public class PaperTests
     {
         var paper = Load("PaperLow");
         var box = paper.GetComponent<BoxCollider2D>();
+        Assert.Equal(8, paper.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
         Assert.Equal(0.5f, Cut(paper, x1, y, 0.4f), 3);
+        // The mesh is rebuilt with the cut half as three quads.
+        Assert.Equal(24, paper.GetComponent<MeshFilter>().sharedMesh.triangles.Length);
         Assert.Equal(1.5f, box.size.x, 3);
         Assert.Equal(1.7f, Cut(paper, x2, y, 0.4f), 3);
         Assert.Equal(0.3f, box.size.x, 3);

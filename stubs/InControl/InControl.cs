@@ -8,25 +8,20 @@ namespace InControl
 {
     public enum Key
     {
-        None,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Space, Escape, Return, Tab, Backspace, LeftShift, LeftControl,
-        LeftArrow, RightArrow, UpArrow, DownArrow,
+        A, D, J, K,
+        Space, Escape,
+        LeftArrow, RightArrow,
     }
 
     public enum InputControlType
     {
-        None,
-        Action1, Action2, Action3, Action4,
-        LeftStickLeft, LeftStickRight, LeftStickUp, LeftStickDown,
-        DPadLeft, DPadRight, DPadUp, DPadDown,
+        Action1, Action2, Action3,
+        LeftStickLeft, LeftStickRight,
+        DPadLeft, DPadRight,
     }
 
     public enum BindingSourceRejectionType
     {
-        None,
-        DuplicateBindingOnAction,
-        DuplicateBindingOnActionSet,
     }
 
     public abstract class BindingSource : IEquatable<BindingSource>
@@ -116,16 +111,6 @@ namespace InControl
     {
         readonly List<BindingSource> bindings = new List<BindingSource>();
 
-        public PlayerAction(string name, PlayerActionSet owner)
-        {
-            Name = name;
-            Owner = owner;
-        }
-
-        public string Name { get; private set; }
-        public PlayerActionSet Owner { get; private set; }
-        public IList<BindingSource> Bindings => bindings.AsReadOnly();
-
         /// <summary>
         /// Pressed this frame and not in the previous one: a bound key went down and no bound key
         /// was already held.
@@ -169,18 +154,9 @@ namespace InControl
 
     public abstract class PlayerActionSet
     {
-        readonly List<PlayerAction> actions = new List<PlayerAction>();
-
         public BindingListenOptions ListenOptions = new BindingListenOptions();
 
-        public IList<PlayerAction> Actions => actions.AsReadOnly();
-
-        protected PlayerAction CreatePlayerAction(string name)
-        {
-            var action = new PlayerAction(name, this);
-            actions.Add(action);
-            return action;
-        }
+        protected PlayerAction CreatePlayerAction(string name) => new PlayerAction();
 
         protected PlayerOneAxisAction CreateOneAxisPlayerAction(PlayerAction negativeAction, PlayerAction positiveAction)
         {
@@ -200,7 +176,6 @@ namespace InControl
         public Sprite IdleSprite;
         public Sprite BusySprite;
         public Color IdleColor = Color.white;
-        public Color BusyColor = Color.white;
     }
 
     /// <summary>An on-screen button; it holds its look and presses nothing here.</summary>
@@ -215,9 +190,7 @@ namespace InControl
 
         public Camera touchCamera;
 
-        /// <summary>Set in Awake and kept while the manager exists, even when its object is inactive.</summary>
-        public static TouchManager Instance => instance;
-
+        /// <summary>The manager's camera: the manager is set in Awake and kept while it exists, even when its object is inactive.</summary>
         public static Camera Camera => instance == null ? null : instance.touchCamera;
 
         void Awake()

@@ -456,14 +456,12 @@ namespace UnityEngine
         public static float fixedDeltaTime => 0.02f;
         public static float time => Engine.Frame * 0.02f;
         public static float timeSinceLevelLoad => (Engine.Frame - Engine.levelLoadFrame) * 0.02f;
-        public static int frameCount => Engine.Frame;
     }
 
     public static class Debug
     {
         public static void Log(object message) => Engine.Print(message?.ToString());
         public static void LogError(object message) => Engine.Print("Error: " + message);
-        public static void LogWarning(object message) => Engine.Print("Warning: " + message);
     }
 
     public static class Application
@@ -493,16 +491,9 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name;
-    }
-
     public static class SceneManager
     {
         /// <summary>Runs at the end of the frame.</summary>
         public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
-
-        public static Scene GetActiveScene() => new Scene { name = Engine.SceneName };
     }
 }

@@ -7,28 +7,16 @@ namespace UnityEngine
     public enum KeyCode
     {
         None,
-        Backspace, Tab, Return, Escape, Space,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Escape, Space,
+        A, D, J, K, R, S, W,
         UpArrow, DownArrow, RightArrow, LeftArrow,
-        F1, F2, F3, F4, F5,
-        LeftShift, LeftControl,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-    }
-
-    public enum TouchPhase
-    {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled,
+        F1,
     }
 
     public struct Touch
     {
         public int fingerId;
         public Vector2 position;
-        public TouchPhase phase;
     }
 
     public static class Input
@@ -36,8 +24,7 @@ namespace UnityEngine
         /// <summary>Keys the host holds this frame.</summary>
         public static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
-        static readonly HashSet<int> fingersLastFrame = new HashSet<int>();
-        /// <summary>Touches the host holds this frame; the phase is worked out by the engine.</summary>
+        /// <summary>Touches the host holds this frame.</summary>
         public static readonly List<Touch> HeldTouches = new List<Touch>();
         public static bool MouseHeld;
 
@@ -49,7 +36,6 @@ namespace UnityEngine
             Held.Clear();
             heldLastFrame.Clear();
             HeldTouches.Clear();
-            fingersLastFrame.Clear();
             MouseHeld = false;
         }
 
@@ -57,8 +43,6 @@ namespace UnityEngine
         {
             heldLastFrame.Clear();
             heldLastFrame.UnionWith(Held);
-            fingersLastFrame.Clear();
-            fingersLastFrame.UnionWith(HeldTouches.Select(t => t.fingerId));
         }
 
         public static bool GetKey(KeyCode key) => Held.Contains(key);
@@ -106,12 +90,6 @@ namespace UnityEngine
             return v;
         }
 
-        public static int touchCount => HeldTouches.Count;
-
-        public static Touch[] touches => HeldTouches.Select(t =>
-        {
-            t.phase = fingersLastFrame.Contains(t.fingerId) ? TouchPhase.Stationary : TouchPhase.Began;
-            return t;
-        }).ToArray();
+        public static Touch[] touches => HeldTouches.ToArray();
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main => Engine.All<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
@@ -83,14 +82,11 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool loop;
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
             if (isActiveAndEnabled && clip != null)
             {
-                isPlaying = true;
                 Engine.Print("Sound: " + clip.name);
             }
         }
@@ -123,7 +119,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect textureRect { get; private set; }
-        public Rect rect => textureRect;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
@@ -138,38 +133,26 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
-
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader.name;
         }
     }
 
     public class MaterialPropertyBlock
     {
-        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+        internal readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public void SetTexture(string name, Texture value) => textures[name] = value;
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material sharedMaterial;
-        public int sortingOrder;
-        MaterialPropertyBlock block;
+        internal MaterialPropertyBlock block;
 
         public void SetPropertyBlock(MaterialPropertyBlock properties) => block = properties;
-        public void GetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            foreach (var n in new[] { "_MainTex" })
-            {
-                properties.SetTexture(n, block?.GetTexture(n));
-            }
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -178,9 +161,7 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
     }
 
     public class Mesh : Object
@@ -204,11 +185,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh
-        {
-            get => sharedMesh;
-            set => sharedMesh = value;
-        }
     }
 
     public class ParticleSystem : Component

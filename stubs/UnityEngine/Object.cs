@@ -42,8 +42,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => o != null;
-
         public override bool Equals(object other)
         {
             if (other == null)
@@ -96,10 +94,6 @@ namespace UnityEngine
 
         public int layer;
         public string tag = "Untagged";
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name, params Type[] types)
         {
@@ -179,8 +173,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -200,13 +192,6 @@ namespace UnityEngine
                 child.gameObject.Collect(list, includeInactive);
             }
         }
-
-        public void SendMessage(string methodName, object value = null)
-        {
-            Engine.Send(this, methodName, value == null ? new object[0] : new[] { value });
-        }
-
-        public bool CompareTag(string t) => tag == t;
 
         internal GameObject CloneTree(Transform parent, Dictionary<object, object> map)
         {
@@ -263,14 +248,9 @@ namespace UnityEngine
 
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
         public bool CompareTag(string t) => gameObject.tag == t;
 
         /// <summary>Engine components copy their whole state into a clone.</summary>
@@ -314,7 +294,6 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal float resumeAt;
-        internal bool done;
     }
 
     public class YieldInstruction
@@ -338,8 +317,6 @@ namespace UnityEngine
             Engine.invokes.Add(new Engine.Timer { owner = this, method = methodName, at = Time.time + time });
         }
 
-        public void CancelInvoke() => Engine.invokes.RemoveAll(t => t.owner == this);
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             var c = new Coroutine { owner = this };
@@ -348,10 +325,6 @@ namespace UnityEngine
             Engine.Advance(c);
             return c;
         }
-
-        public void StopAllCoroutines() => Engine.coroutines.RemoveAll(c => c.owner == this);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public partial class Transform : Component, IEnumerable
@@ -370,7 +343,6 @@ namespace UnityEngine
         }
 
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
@@ -402,12 +374,6 @@ namespace UnityEngine
         {
             get => parentTransform == null ? localRotation : parentTransform.rotation * localRotation;
             set => localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
-        }
-
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
         }
 
         public Vector3 localEulerAngles
@@ -491,7 +457,7 @@ namespace UnityEngine
         }
 
         static bool Serialized(FieldInfo f) =>
-            !f.IsInitOnly && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsNotSerialized;
+            !f.IsInitOnly && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && f.GetCustomAttribute<NonSerializedAttribute>() == null;
 
         static object Remap(object v, Dictionary<object, object> map) =>
             v != null && map.TryGetValue(v, out var m) ? m : v;

@@ -53,10 +53,6 @@ namespace UnityEngine
     {
         public float friction = 0.4f;
 
-        public PhysicsMaterial2D() : this("New PhysicsMaterial2D")
-        {
-        }
-
         public PhysicsMaterial2D(string name)
         {
             this.name = name;
@@ -114,7 +110,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
         public ContactPoint2D[] contacts { get; internal set; }
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
@@ -125,7 +120,6 @@ namespace UnityEngine
     {
         public Rigidbody2D connectedBody;
         public Vector2 anchor;
-        public Vector2 connectedAnchor;
         public bool autoConfigureConnectedAnchor = true;
         public bool enableCollision;
 
@@ -302,7 +296,7 @@ namespace UnityEngine
             if (!trigger)
             {
                 var contacts = stage == "Exit" ? new ContactPoint2D[0] : new[] { Contact(to, other) };
-                arg = new Collision2D { collider = other, otherCollider = to, rigidbody = other.attachedRigidbody, contacts = contacts };
+                arg = new Collision2D { collider = other, rigidbody = other.attachedRigidbody, contacts = contacts };
             }
             string message = (trigger ? "OnTrigger" : "OnCollision") + stage + "2D";
             Engine.Send(to.gameObject, message, arg);

@@ -22,7 +22,6 @@ namespace UnityEngine.Playables
 
     public struct FrameData
     {
-        public float deltaTime { get; internal set; }
     }
 
     public abstract class PlayableBehaviour
@@ -186,7 +185,7 @@ namespace UnityEngine.Playables
             {
                 var mixer = root.GetInput(i);
                 mixer.node.time = time;
-                mixer.node.behaviour?.ProcessFrame(mixer, new FrameData { deltaTime = Time.deltaTime }, null);
+                mixer.node.behaviour?.ProcessFrame(mixer, new FrameData(), null);
             }
         }
     }
@@ -200,36 +199,25 @@ namespace UnityEngine.Timeline
     public enum ClipCaps
     {
         None = 0,
-        Looping = 1,
-        ClipIn = 4,
-        Blending = 16,
-        All = ~None
     }
 
     public interface ITimelineClipAsset
     {
-        ClipCaps clipCaps { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class TrackColorAttribute : Attribute
     {
-        public readonly Color color;
-
         public TrackColorAttribute(float r, float g, float b)
         {
-            color = new Color(r, g, b);
         }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class TrackClipTypeAttribute : Attribute
     {
-        public readonly Type inspectedType;
-
         public TrackClipTypeAttribute(Type clipClass)
         {
-            inspectedType = clipClass;
         }
     }
 
@@ -237,7 +225,6 @@ namespace UnityEngine.Timeline
     {
         public PlayableAsset asset;
         public double start;
-        public double duration;
         public string displayName;
 
     }
@@ -248,10 +235,10 @@ namespace UnityEngine.Timeline
 
         public IEnumerable<TimelineClip> GetClips() => clips;
 
-        /// <summary>For the scene: puts a clip asset on the track from start (5 s long, Unity's default).</summary>
+        /// <summary>For the scene: puts a clip asset on the track from start (5 s long, Unity's default); nothing reads the duration here.</summary>
         public TimelineClip CreateClip(PlayableAsset asset, double start, double duration = 5)
         {
-            var clip = new TimelineClip { asset = asset, start = start, duration = duration, displayName = asset.name };
+            var clip = new TimelineClip { asset = asset, start = start, displayName = asset.name };
             clips.Add(clip);
             return clip;
         }

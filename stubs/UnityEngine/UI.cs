@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
 
         public void Invoke()
         {
@@ -31,7 +30,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0, T1>> listeners = new List<UnityAction<T0, T1>>();
 
         public void AddListener(UnityAction<T0, T1> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => listeners.Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1)
         {

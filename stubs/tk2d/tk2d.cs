@@ -53,9 +53,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     float clipTime;
     int shownFrame;
 
-    public tk2dSpriteAnimationClip CurrentClip => currentClip;
-    public bool Playing => playing;
-
     public bool IsPlaying(string name) => playing && currentClip != null && currentClip.name == name;
 
     /// <summary>Starts the clip at frame 0; does nothing when it is already playing.</summary>
