@@ -225,37 +225,23 @@ namespace UnityEngine
                 coroutines.Remove(c);
                 return;
             }
-            while (c.stack.Count > 0)
+            bool more;
+            try
             {
-                var e = c.stack.Peek();
-                bool more;
-                try
-                {
-                    more = e.MoveNext();
-                }
-                catch (Exception ex)
-                {
-                    LogException(ex);
-                    more = false;
-                    c.stack.Clear();
-                }
-                if (!more)
-                {
-                    if (c.stack.Count > 0)
-                    {
-                        c.stack.Pop();
-                    }
-                    continue;
-                }
-                if (e.Current is IEnumerator inner)
-                {
-                    c.stack.Push(inner);
-                    continue;
-                }
-                c.resumeAt = e.Current is WaitForSeconds w ? Time.time + w.seconds : Time.time + Time.deltaTime;
+                more = c.routine.MoveNext();
+            }
+            catch (Exception ex)
+            {
+                LogException(ex);
+                more = false;
+            }
+            if (!more)
+            {
+                coroutines.Remove(c);
                 return;
             }
-            coroutines.Remove(c);
+            var w = c.routine.Current as WaitForSeconds;
+            c.resumeAt = Time.time + (w != null ? w.seconds : Time.deltaTime);
         }
 
         static void EndOfFrame()
