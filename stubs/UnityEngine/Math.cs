@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's math types (Vector2/3/4, Quaternion, Color, Rect, Mathf, Random).
+// Stand-in for the Unity engine's math types (Vector2/3, Quaternion, Color, Rect, Mathf, Random).
 using System;
 
 namespace UnityEngine
