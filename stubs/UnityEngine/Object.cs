@@ -21,7 +21,7 @@ namespace UnityEngine
         }
     }
 
-    public partial class Object
+    public class Object
     {
         internal bool destroyed;
         internal float destroyAt = -1;
@@ -86,7 +86,7 @@ namespace UnityEngine
         }
     }
 
-    public partial class GameObject : Object
+    public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool isPrefab;
@@ -241,7 +241,7 @@ namespace UnityEngine
         }
     }
 
-    public partial class Component : Object
+    public class Component : Object
     {
         internal bool awoken;
         internal bool started;
@@ -326,7 +326,7 @@ namespace UnityEngine
         }
     }
 
-    public partial class Transform : Component, IEnumerable
+    public class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentTransform;
@@ -455,7 +455,7 @@ namespace UnityEngine
             }
         }
 
-        static bool Serialized(FieldInfo f) =>
+        internal static bool Serialized(FieldInfo f) =>
             !f.IsInitOnly && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && f.GetCustomAttribute<NonSerializedAttribute>() == null;
 
         static object Remap(object v, Dictionary<object, object> map) =>

@@ -91,7 +91,7 @@ namespace UnityEngine.Playables
             var behaviour = new T();
             foreach (var f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
-                if (template != null && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                if (template != null && Cloner.Serialized(f))
                 {
                     f.SetValue(behaviour, f.GetValue(template));
                 }
