@@ -194,8 +194,6 @@ public static class GameScene
         // Jobs 6 and 7: scissors, then papers to cut from the floor.
         Box("CutTool1", 3, 1, 1, 1, null, true).AddComponent<CutToolTrigger>();
         NewPaper("PaperLow", 8, 0.85f, 2, 1.7f);
-        Coin("Coin1", null, 12);
-        Coin("Coin2", null, 13);
         NewPaper("PaperPlain", 16, 2, 1, 4);
         Box("CutTool2", 19, 3.5f, 1, 1, null, true).AddComponent<CutToolTrigger>();
         NewPaper("PaperHigh", 21, 2, 1, 4).cutLevel = 2;

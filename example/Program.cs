@@ -58,6 +58,7 @@ public static class Commands
     public static void Execute(string line)
     {
         var parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        int frame = Engine.Frame;
         try
         {
             switch (parts[0])
@@ -85,6 +86,11 @@ public static class Commands
         catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException || ex is ArgumentException)
         {
             Engine.Print("Error: bad command " + line);
+        }
+        // A scene loaded at the end of the command's last frame shows its first frame before the next command.
+        if (Engine.Frame > frame && Time.timeSinceLevelLoad == 0)
+        {
+            Engine.Step();
         }
     }
 

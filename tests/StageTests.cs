@@ -48,18 +48,17 @@ public class StageTests
     [Fact]
     public void CoinsCountOnceAndAreRemoved()
     {
-        LoadAt(10.5f);
+        LoadAt(97);
         Assert.False(Game.moneyUIGo.activeSelf);
-        Play.Run("hold D 8", "hold A 4", "hold D 4");    // onto Coin1, off and on again while moneyGot plays
-        Assert.True(Game.moneyUIGo.activeSelf);
+        RunUntil("hold D 1", () => Game.moneyUIGo.activeSelf); // the door region shows the inner coins; onto the first
+        Play.Run("hold A 4", "hold D 4");               // off and on again while moneyGot plays
         Assert.Equal("1", Game.moneyText.text);
         Assert.True(Play.Logged("Animator MoneyUI: Jump"));
-        Assert.True(Play.Logged("Animator Coin1: moneyGot"));
-        Assert.NotNull(Play.Find("Coin1"));
+        Assert.True(Play.Logged("Animator InnerCoin1: moneyGot"));
+        Assert.NotNull(Play.Find("InnerCoin1"));
         Play.Run("wait 0.5");
-        Assert.Null(Play.Find("Coin1"));
-        Play.Run("hold D 15");                          // Coin2
-        Assert.Equal("2", Game.moneyText.text);
+        Assert.Null(Play.Find("InnerCoin1"));
+        RunUntil("hold D 1", () => Game.moneyText.text == "2"); // InnerCoin2
         Assert.Equal(2, Play.Count("Sound: clipMoney"));
         Play.NoErrors();
     }
@@ -196,7 +195,11 @@ public class StageTests
     public void AllCoinsGiveTheRealWin()
     {
         StartMoneyStage();
-        RunUntil("hold D 1", () => !Shown("TimeText")); // walk through the window coins
+        RunUntil("hold D 1", () => Game.moneyText.text == "5"); // one coin short: no real win
+        Assert.True(Shown("TimeText"));
+        Assert.True(Shown("Skip"));
+        Assert.NotNull(Play.Find("WindowCoin3"));
+        RunUntil("hold D 1", () => !Shown("TimeText")); // the last coin
         Assert.Equal("6", Game.moneyText.text);
         var time = Game.uiTimeText.text;
         Assert.Matches("^00:5[0-9]$", time);
@@ -239,6 +242,8 @@ public class StageTests
         Play.Run("click Exit");
         Assert.Equal("Start", Engine.SceneName);
         Assert.True(Play.Logged("Scene loaded: Start"));
+        Play.Run("click Like");                         // the new scene's Start ran before this command
+        Assert.NotNull(Play.Find("LikeIcon(Clone)"));
         Play.NoErrors();
     }
 
