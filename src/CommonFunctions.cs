@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -112,6 +113,8 @@ public class CommonFunctions
         if (drop > 0)
         {
             int count = (int)(list.Count * drop);
+            // The drop works on a copy, so the caller's list keeps its order and elements.
+            list = new List<T>(list);
             list.Sort();
             list.RemoveRange(0, count);
         }
@@ -304,7 +307,7 @@ public class CommonFunctions
             {
                 ret += ",";
             }
-            ret += array[i];
+            ret += array[i].ToString(CultureInfo.InvariantCulture);
         }
         return ret;
     }
@@ -320,7 +323,7 @@ public class CommonFunctions
         var retArray = new float[array.Length];
         for (int i = 0; i < array.Length; i++)
         {
-            retArray[i] = Convert.ToSingle(array[i]);
+            retArray[i] = Convert.ToSingle(array[i], CultureInfo.InvariantCulture);
         }
         return retArray;
     }
@@ -500,14 +503,17 @@ public class PoolObject<T> : IDisposable where T : PoolObject<T>, new()
 
     static public T PoolNew()
     {
-        if (_pool.Count > 0)
+        lock (_pool)
         {
-            var ret = _pool.Pop();
-            return ret;
-        }
-        else
-        {
-            return new T();
+            if (_pool.Count > 0)
+            {
+                var ret = _pool.Pop();
+                return ret;
+            }
+            else
+            {
+                return new T();
+            }
         }
     }
 
@@ -524,7 +530,11 @@ public class PoolObject<T> : IDisposable where T : PoolObject<T>, new()
     {
         if (!disposing)
         {
-            _pool.Push(this as T);
+            // The finalizer thread pushes here too, so the pool is locked.
+            lock (_pool)
+            {
+                _pool.Push(this as T);
+            }
         }
         else
         {

@@ -51,10 +51,10 @@ public class LibraryTests
         var picks = Enumerable.Range(0, 400).Select(_ => CommonFunctions.RandomWeightElement(items)).ToList();
         Assert.DoesNotContain(items[1], picks);
         Assert.InRange(picks.Count(p => p == items[0]), 260, 340);
-        // drop 0.5 sorts by weight and removes the lighter half.
+        // drop 0.5 leaves out the lighter half; the caller's list stays as it was.
         var list = Weights(4, 1, 2, 3).ToList();
-        Assert.Contains(CommonFunctions.RandomWeightElement(list, 0.5f), list);
-        Assert.Equal(new[] { 3, 4 }, list.Select(w => w.weight));
+        Assert.Equal(new[] { 3, 4 }, Picks(50, () => CommonFunctions.RandomWeightElement(list, 0.5f).weight));
+        Assert.Equal(new[] { 4, 1, 2, 3 }, list.Select(w => w.weight));
         // All weights zero: the last one.
         var zeros = Weights(0, 0);
         Assert.Same(zeros[1], CommonFunctions.RandomWeightElement(zeros));
@@ -115,7 +115,10 @@ public class LibraryTests
     [Fact]
     public void StringsParseAndArraysJoin()
     {
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        // A culture whose decimal separator is the list separator.
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma;
         Assert.Equal(new[] { new[] { 1, 2 }, new[] { 3 } }, CommonFunctions.StringToArray2("1,2|3"));
         Assert.Equal(new[] { 4, -5 }, CommonFunctions.StringToArray1("4,-5"));
         Assert.Equal(new[] { 1.5f, -2f }, CommonFunctions.StringToFloatArray1("1.5,-2"));
