@@ -44,6 +44,7 @@ public static class Project
         Engine.Layers["Light"] = 11;
         Engine.Layers["Mask"] = 12;
         Engine.Buttons["Restart"] = new[] { KeyCode.R };
+        Engine.Buttons["Jump"] = new[] { KeyCode.Space };
         Engine.RegisterScene("Start", StartScene.Build);
         Engine.RegisterScene("game2020", GameScene.Build);
         GameScene.BuildResources();

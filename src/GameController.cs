@@ -566,6 +566,7 @@ public class GameController : MonoBehaviour
         }
 
         Pause();
+        CancelInvoke("CameraFocusCompleted");
         Invoke("CameraFocusCompleted", time);
     }
 
@@ -604,8 +605,8 @@ public class GameController : MonoBehaviour
         }
 
         var p = playerActions;
-        // Fires while the button is held but not on the frame it was first pressed.
-        if (p.Interact.IsPressed && !p.Interact.WasPressed)
+        // Fires once, on the frame the button is pressed.
+        if (p.Interact.WasPressed)
         {
             OnClickInteractButton?.Invoke();
         }

@@ -130,6 +130,18 @@ public class InputController : MonoBehaviour
                 // Ages the buffered press so GetCmdDown with a time window can expire it.
                 cmdLastDown[pair.Key] += Time.deltaTime;
             }
+
+            // 键盘、手柄按键
+            if (Input.GetButtonDown(pair.Value))
+            {
+                cmdCurrentDown[pair.Key] = true;
+                cmdCurrentPressing[pair.Key] = true;
+                cmdLastDown[pair.Key] = 0;
+            }
+            else if (Input.GetButtonUp(pair.Value))
+            {
+                cmdCurrentPressing[pair.Key] = false;
+            }
         }
 
         var axisLX = Input.GetAxis("Horizontal");

@@ -144,6 +144,8 @@ public class PlayerController : MonoBehaviour
         // The GetItem animation plays even when no matching item exists, and then null is
         // returned.
         animator.Play("GetItem");
+        // An Attack cut short by another clip never ends, so it is ended here.
+        attacking = false;
         var item = itemGos.Find(p => p.type == itemType);
         if (item != null)
         {
@@ -349,7 +351,7 @@ public class PlayerController : MonoBehaviour
         // Closes the window so FixedUpdate cannot add a second ball jump.
         onBall = -100f;
         Vector2 curSpeed = rgBody.velocity;
-        float horizontal = Input.GetAxis("Horizontal");
+        float horizontal = playerActions.Move.Value;
         if (horizontal != 0 || !disableXControll)
         {
             curSpeed.x = horizontal * runSpeed;
@@ -372,6 +374,7 @@ public class PlayerController : MonoBehaviour
             // physics.
             isSliding = true;
             animator.Play("Slide");
+            attacking = false;
         }
     }
 

@@ -220,6 +220,12 @@ public class ExtrasTests
     {
         Load();
         var input = InputController.Instance;
+        // The "Jump" button of the project settings: down on its first frame, pressing until released.
+        Play.Run("hold Space 2");
+        Assert.True(input.GetCmdPressing(InputCmd.Jump) && input.GetCmdDown(InputCmd.Jump, 0.03f));
+        Assert.False(input.GetCmdDown(InputCmd.Jump));
+        Play.Run("wait 0.02");
+        Assert.False(input.GetCmdPressing(InputCmd.Jump));
         input.TouchCmdDown(InputCmd.Jump);
         Assert.True(input.GetCmdDown(InputCmd.Jump) && input.GetCmdPressing(InputCmd.Jump));
         Play.Run("wait 0.02");

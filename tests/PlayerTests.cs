@@ -96,9 +96,10 @@ public class PlayerTests
     [Fact]
     public void Slide()
     {
-        Load();
-        Play.StandAt(34);
-        Play.Run("hold D 20", "wait 0.3");
+        // The slide cuts short an Attack begun on the way.
+        WithScissors(34);
+        Play.Run("hold D 10", "hold D+J 10", "wait 0.3");
+        Assert.Equal(1, Play.Count("Sound: clipCut"));
         Assert.Equal("Slide", Clip);
         Assert.Equal(5, Velocity.x);
         Play.Run("hold A 5");
@@ -108,6 +109,8 @@ public class PlayerTests
         Assert.True(Play.Logged("Touch Out Slide"));
         Play.Run("wait 0.02");
         Assert.Equal(0, Velocity.x);
+        Play.Run("hold J 1");
+        Assert.Equal("Attack", Clip);
     }
 
     [Fact]
@@ -165,9 +168,7 @@ public class PlayerTests
         Play.StandAt(48);
         Assert.True(Interact.activeSelf);
         Assert.Same(Play.Find<ItemPick>("ItemCar").interactButtonSprite, Game.interactButton.button.IdleSprite);
-        Play.Run("hold K 1", "wait 0.02");
-        Assert.False(Player.HasItem(ItemPick.ItemType.Car));
-        Play.Run("hold K 3");
+        Play.Run("hold K 1");
         Assert.True(Player.HasItem(ItemPick.ItemType.Car));
         Assert.True(Play.Find("HeldCar").activeSelf);
         Assert.True(Play.Logged("Animator PickShow: Car"));

@@ -60,6 +60,11 @@ namespace UnityEngine
             return keys.Any(GetKeyDown);
         }
 
+        public static bool GetButtonUp(string buttonName)
+        {
+            return Engine.Buttons[buttonName].Any(k => !Held.Contains(k) && heldLastFrame.Contains(k));
+        }
+
         /// <summary>-1, 0 or 1 from the keyboard; there is no smoothing here.</summary>
         public static float GetAxis(string axisName) => GetAxisRaw(axisName);
 

@@ -317,6 +317,11 @@ namespace UnityEngine
             Engine.invokes.Add(new Engine.Timer { owner = this, method = methodName, at = Time.time + time });
         }
 
+        public void CancelInvoke(string methodName)
+        {
+            Engine.invokes.RemoveAll(t => t.owner == this && t.method == methodName);
+        }
+
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             var c = new Coroutine { owner = this, routine = routine };
