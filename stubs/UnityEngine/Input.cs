@@ -51,18 +51,18 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) => button == 0 && MouseHeld;
 
-        public static bool GetButtonDown(string buttonName)
+        public static bool GetButtonDown(string buttonName) => ButtonKeys(buttonName).Any(GetKeyDown);
+
+        public static bool GetButtonUp(string buttonName) => ButtonKeys(buttonName).Any(k => !Held.Contains(k) && heldLastFrame.Contains(k));
+
+        /// <summary>The keys the project settings give the button; an unknown one throws, as in Unity.</summary>
+        static KeyCode[] ButtonKeys(string buttonName)
         {
             if (!Engine.Buttons.TryGetValue(buttonName, out var keys))
             {
                 throw new System.ArgumentException("Input Button " + buttonName + " is not setup.");
             }
-            return keys.Any(GetKeyDown);
-        }
-
-        public static bool GetButtonUp(string buttonName)
-        {
-            return Engine.Buttons[buttonName].Any(k => !Held.Contains(k) && heldLastFrame.Contains(k));
+            return keys;
         }
 
         /// <summary>-1, 0 or 1 from the keyboard; there is no smoothing here.</summary>
