@@ -507,8 +507,7 @@ public class PoolObject<T> : IDisposable where T : PoolObject<T>, new()
         {
             if (_pool.Count > 0)
             {
-                var ret = _pool.Pop();
-                return ret;
+                return _pool.Pop();
             }
             else
             {

@@ -86,10 +86,9 @@ public class GameController : MonoBehaviour
             // ShouldReset says so. Entering a force room always resets it.
             if (resetRooms[i].rooms.Contains(from) && resetRooms[i].obj.ShouldReset() || resetRooms[i].forceEnterRooms.Contains(to))
             {
-                var r = resetRooms[i].obj.Reset();
                 // Reset returns the object to track from now on, so the stored reference is
                 // replaced.
-                resetRooms[i].obj = r;
+                resetRooms[i].obj = resetRooms[i].obj.Reset();
             }
         }
     }
@@ -604,9 +603,8 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        var p = playerActions;
         // Fires once, on the frame the button is pressed.
-        if (p.Interact.WasPressed)
+        if (playerActions.Interact.WasPressed)
         {
             OnClickInteractButton?.Invoke();
         }

@@ -144,20 +144,16 @@ public class InputController : MonoBehaviour
             }
         }
 
-        var axisLX = Input.GetAxis("Horizontal");
-        var axisLY = Input.GetAxis("Vertical");
-        var axisLXRaw = Input.GetAxisRaw("Horizontal");
-        var axisLYRaw = Input.GetAxisRaw("Vertical");
-        axisL.x = axisLX;
-        axisL.y = axisLY;
+        axisL.x = Input.GetAxis("Horizontal");
+        axisL.y = Input.GetAxis("Vertical");
         // Keeps diagonal input from exceeding length 1; for example (1, 1) becomes about (0.707,
         // 0.707).
         if (axisL.magnitude > 1)
         {
             axisL.Normalize();
         }
-        axisLRaw.x = axisLXRaw;
-        axisLRaw.y = axisLYRaw;
+        axisLRaw.x = Input.GetAxisRaw("Horizontal");
+        axisLRaw.y = Input.GetAxisRaw("Vertical");
         if (axisLRaw.magnitude > 1)
         {
             axisLRaw.Normalize();
