@@ -448,7 +448,7 @@ public class Paper : MonoBehaviour {
                                     // Only the upper child's result is kept here. The lower
                                     // child's cut is still applied, but its return value is
                                     // overwritten.
-                                    cutLength = Mathf.Min(new float[] { childPaper[1].Cut(pos, length, depth + 1)});
+                                    cutLength = childPaper[1].Cut(pos, length, depth + 1);
                                     if (alwaysCutThrough)
                                         ProcessCutThrough();
                                 } else {
@@ -466,14 +466,14 @@ public class Paper : MonoBehaviour {
                 if (addLength > 0) {
                     //这是残留划痕粒子特效
                     if (currentCutPos == CutPos.TopLeft) {
-                        for (float pos2 = pos.x - addLength; pos2 <= pos.x; pos2 += 1.5f) {
-                            GameObject go2 = Instantiate ((GameObject)Resources.Load ("Prefabs/CutParticle"));
-                            go2.transform.position = new Vector3 (pos2, pos.y);
+                        for (float x = pos.x - addLength; x <= pos.x; x += 1.5f) {
+                            GameObject particle = Instantiate ((GameObject)Resources.Load ("Prefabs/CutParticle"));
+                            particle.transform.position = new Vector3 (x, pos.y);
                         }
                     } else if (currentCutPos == CutPos.TopRight) {
-                        for (float pos3 = pos.x; pos3 <= pos.x + addLength; pos3 += 1.5f) {
-                            GameObject go3 = Instantiate ((GameObject)Resources.Load ("Prefabs/CutParticle"));
-                            go3.transform.position = new Vector3 (pos3, pos.y);
+                        for (float x = pos.x; x <= pos.x + addLength; x += 1.5f) {
+                            GameObject particle = Instantiate ((GameObject)Resources.Load ("Prefabs/CutParticle"));
+                            particle.transform.position = new Vector3 (x, pos.y);
                         }
                     }
                     if (!dontReduceCollider)

@@ -232,15 +232,6 @@ namespace UnityEngine
 
         public static float Abs(float f) => Math.Abs(f);
         public static float Min(float a, float b) => a < b ? a : b;
-        public static float Min(params float[] values)
-        {
-            float m = values.Length > 0 ? values[0] : 0;
-            foreach (var v in values)
-            {
-                m = Math.Min(m, v);
-            }
-            return m;
-        }
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
