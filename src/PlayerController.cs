@@ -71,9 +71,9 @@ public class PlayerController : MonoBehaviour
 
     }
 
-    private void OnAnimationTrigger(tk2dSpriteAnimator arg1, tk2dSpriteAnimationClip arg2, int arg3)
+    private void OnAnimationTrigger(tk2dSpriteAnimator animator, tk2dSpriteAnimationClip clip, int frame)
     {
-        if (arg2.frames[arg3].eventInfo == "Step")
+        if (clip.frames[frame].eventInfo == "Step")
         {
             GameController.Instance.PlaySFX(GameController.Instance.clips.clipWalk);
         }

@@ -6,7 +6,7 @@ public class SlideController : MonoBehaviour
     /// <summary>
     /// Physics steps left before the slide ends; refreshed to 2 on every contact callback.
     /// </summary>
-    private int isTouching;
+    private int touchStepsLeft;
     private PlayerController player;
     // Start is called before the first frame update
     void Start()
@@ -22,9 +22,9 @@ public class SlideController : MonoBehaviour
 
     void FixedUpdate()
     {
-        if(isTouching > 0){
-            isTouching--;
-            if(isTouching <= 0 && player != null){
+        if(touchStepsLeft > 0){
+            touchStepsLeft--;
+            if(touchStepsLeft <= 0 && player != null){
                 Debug.Log("Touch Out Slide");
                 player.StopSlide();
             }
@@ -40,7 +40,7 @@ public class SlideController : MonoBehaviour
             player.StartSlide();
             // 2 rather than 1, because FixedUpdate runs before that step's collision callbacks and
             // would otherwise end the slide while contact continues.
-            isTouching = 2;
+            touchStepsLeft = 2;
             Debug.Log("TouchSlide");
         }
     }
@@ -48,7 +48,7 @@ public class SlideController : MonoBehaviour
     void OnCollisionStay2D(Collision2D collision){
         PlayerController player = collision.collider.GetComponent<PlayerController>();
         if (player != null){
-            isTouching = 2;
+            touchStepsLeft = 2;
         }
     }
 }
