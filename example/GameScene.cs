@@ -191,19 +191,19 @@ public static class GameScene
         Floor("Slide", 36, 40).AddComponent<SlideController>();
         Floor("Floor3", 40, 160);
 
-        // Jobs 6 and 7: scissors, then papers to cut from the floor.
+        // Scissors, then papers to cut from the floor.
         Box("CutTool1", 3, 1, 1, 1, null, true).AddComponent<CutToolTrigger>();
         NewPaper("PaperLow", 8, 0.85f, 2, 1.7f);
         NewPaper("PaperPlain", 16, 2, 1, 4);
         Box("CutTool2", 19, 3.5f, 1, 1, null, true).AddComponent<CutToolTrigger>();
         NewPaper("PaperHigh", 21, 2, 1, 4).cutLevel = 2;
 
-        // Jobs 4 and 30: a ball to jump on.
+        // A ball to jump on.
         var ball = Box("Ball", 31, 0.5f, 1, 1, "Ball");
         Body(ball, RigidbodyType2D.Kinematic);
         ball.AddComponent<BallController>();
 
-        // Job 8: the Ball pickup behind a Mask paper, then the Car and the Key.
+        // The Ball pickup behind a Mask paper, then the Car and the Key.
         var mask = NewPaper("MaskPaper", 44, 1.5f, 2, 3);
         mask.gameObject.layer = LayerMask.NameToLayer("Mask");
         mask.GetComponent<Collider2D>().isTrigger = true;
@@ -219,7 +219,7 @@ public static class GameScene
         Puzzle(game);
         LampPaper();
 
-        // Jobs 13 and 14: the door region, the door, the inner coins, the boss and the window.
+        // The door region, the door, the inner coins, the boss and the window.
         var region = Box("DoorRegion", 100, 1, 2, 2, null, true).AddComponent<RegionTrigger>();
         region.once = true;
         game.openDoorTrigger = region;
@@ -239,7 +239,7 @@ public static class GameScene
         game.winTrigger = Box("WinArea", 145, 1, 2, 2, null, true).AddComponent<WinTrigger>();
     }
 
-    /// <summary>Job 10: the car spot; the car drives right and slows down by drag.</summary>
+    /// <summary>The car spot; the car drives right and slows down by drag.</summary>
     static void CarSpot()
     {
         var spot = Box("CarSpot", 62, 1, 2, 2, null, true).AddComponent<CarPlayTrigger>();
@@ -256,7 +256,7 @@ public static class GameScene
         });
     }
 
-    /// <summary>Job 11: the ball spot, its target, the dark sprites, the switch and the black overlay.</summary>
+    /// <summary>The ball spot, its target, the dark sprites, the switch and the black overlay.</summary>
     static void BallSpot()
     {
         var spot = Box("BallSpot", 70, 1, 2, 2, null, true).AddComponent<BallPlayTrigger>();
@@ -281,7 +281,7 @@ public static class GameScene
         });
     }
 
-    /// <summary>Job 20: a puzzle that resets from its own prefab when the player leaves room 1 or enters room 2.</summary>
+    /// <summary>A puzzle that resets from its own prefab when the player leaves room 1 or enters room 2.</summary>
     static void Puzzle(GameController game)
     {
         var prefab = Engine.Prefab(null, () =>
@@ -301,7 +301,7 @@ public static class GameScene
         };
     }
 
-    /// <summary>Jobs 24 and 25: a hanging paper holds a lamp above a light that breaks.</summary>
+    /// <summary>A hanging paper holds a lamp above a light that breaks.</summary>
     static void LampPaper()
     {
         var paper = NewPaper("LampPaper", 94, 3.5f, 1, 5);
@@ -378,7 +378,7 @@ public static class GameScene
         rooms.OnFinishedTransition.AddListener(log.FinishedRoomTransition);
     }
 
-    /// <summary>Jobs 23 and 26–29, 35: the timeline, ambient sound and animation, the background, a sparkle and the patrol points.</summary>
+    /// <summary>The timeline, ambient sound and animation, the background, a sparkle and the patrol points.</summary>
     static void Extras(GameController game)
     {
         var marker = Go("TimelineTarget", null, 10, 5).transform;

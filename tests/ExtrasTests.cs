@@ -7,7 +7,7 @@ using UnityEngine.Timeline;
 using Xunit;
 
 /// <summary>
-/// Jobs 23–35: the extras of "game2020", played through the example's scene and commands.
+/// The extras of "game2020", played through the example's scene and commands.
 /// </summary>
 public class ExtrasTests
 {
@@ -64,7 +64,7 @@ public class ExtrasTests
         Play.NoErrors();
     }
 
-    /// <summary>Jobs 24 and 25 (a drop sound on any hit): the lamp falls on the light, then on the floor.</summary>
+    /// <summary>The lamp falls on the light, which breaks, then on the floor; each hit plays the drop sound.</summary>
     [Fact]
     public void FallingLampBreaksLight()
     {

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 36: the rules of CommonFunctions, PoolObject and WeightObject, called directly.
+/// The rules of CommonFunctions, PoolObject and WeightObject, called directly.
 /// </summary>
 public class LibraryTests
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 3–11: the player in "game2020", driven by keys as a player does.
+/// The player in "game2020", driven by keys as a player does.
 /// </summary>
 public class PlayerTests
 {

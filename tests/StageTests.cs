@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 12–22: coins, the door, the boss and window, the money stage, both endings, exit, rooms,
+/// Coins, the door, the boss and window, the money stage, both endings, exit, rooms,
 /// restart and music; then the rules of ResetObjects.ShouldReset and of the money timer.
 /// </summary>
 public class StageTests
